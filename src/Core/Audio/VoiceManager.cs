@@ -191,9 +191,8 @@ namespace Assets.Scripts.Core.Audio
 
                 for (int i = 0; i < rawData.Length; i += this.encoder.FrameSize)
                 {
-                    // Strict less-than, so a trailing partial frame is dropped, and so is a final
-                    // frame that ends exactly at the buffer's end.
-                    if (i + this.encoder.FrameSize < rawData.Length)
+                    // Only whole frames are encoded; a trailing partial frame is dropped.
+                    if (i + this.encoder.FrameSize <= rawData.Length)
                     {
                         for (int j = 0; j < this.encoder.FrameSize; j++)
                         {

@@ -115,15 +115,14 @@ namespace Assets.Scripts.Game.Moudles.Daily
             SignTemplate signTemplate = datas[info.pickedDayIndex - 1];
             if (info.signType == 1)
             {
-                List <RewardInfo> rewardDatas = RewardManager.Instance.GetRewardTemplateById(signTemplate.RewardId).Rewards;
+                List <RewardInfo> rewardDatas = new List<RewardInfo>(RewardManager.Instance.GetRewardTemplateById(signTemplate.RewardId).Rewards);
                 string content = Lang.GetValue(MoudleName.sign, "rewardSucc1");
                 // Property 418 is compared with the required level. When the player qualifies, the
                 // first reward is added again so the popup shows it twice.
                 if (signTemplate.VipDouble && signTemplate.VipLevel <= PlayerModelLocator.Singleton.GetProperty(418))
                 {
                     content += Lang.GetValue(MoudleName.sign, "rewardVip", signTemplate.VipLevel);
-                    // This adds to the list returned by the template, so the shared reward list
-                    // may grow with every claim.
+                    // Added to a copy, so the template's own reward list stays as it is.
                     rewardDatas.Add(rewardDatas[0]);
                 }
                 WindowPrizeTip.OpenPrizeTip(rewardDatas, string.Empty, content);
