@@ -121,6 +121,10 @@ static class Program
             {
                 text.Append(" [").Append(sprite.spriteName).Append(']').Append(sprite.color != Color.white ? " grey" : "");
             }
+            else if (c is AudioSource audio && audio.isPlaying)
+            {
+                text.Append(" playing ").Append(audio.clip.name).Append(audio.mute ? " (muted)" : "");
+            }
             else
             {
                 PropertyInfo source = c.GetType().GetProperty("Source", BindingFlags.Public | BindingFlags.Instance);

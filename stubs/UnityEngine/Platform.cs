@@ -228,7 +228,7 @@ namespace UnityEngine
             {
                 try
                 {
-                    bytes = File.ReadAllBytes(url.Substring("file://".Length));
+                    bytes = File.ReadAllBytes(new Uri(url).LocalPath);
                 }
                 catch (Exception e)
                 {

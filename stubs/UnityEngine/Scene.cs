@@ -348,6 +348,15 @@ namespace UnityEngine
         {
             awoken = false;
             started = false;
+            // Unity copies only public fields into a clone: a script's private fields start anew.
+            object fresh = Activator.CreateInstance(GetType());
+            for (Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    f.SetValue(this, f.GetValue(fresh));
+                }
+            }
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)

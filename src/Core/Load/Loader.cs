@@ -62,7 +62,7 @@ namespace Assets.Scripts.Core.Load
             if (ResItem.IsCache && ResItem.LoadType == FileLoadType.res_inGameServer)
                 ResourceManager.Instance.SaveToCache(ResItem.path, m_Bytes);
             if (ResItem.IsParse && ResItem.FileType == FileType.res_text)
-                ResItem.Data = Encoding.UTF8.GetString(m_Bytes);
+                ResItem.Data = Encoding.UTF8.GetString(m_Bytes).TrimStart('\uFEFF');
             else
                 ResItem.Data = m_Bytes;
             ResItem.State = LoaderState.Finish;

@@ -12,6 +12,8 @@ namespace Assets.Scripts.Game.Manager
     public class RemindFlagManager
     {
         public Dictionary<int, int> ActivityDic = new Dictionary<int, int>();
+        /// <summary>The plunder red dot: some treasure can be combined.</summary>
+        public bool PlunderFlag;
 
         private static RemindFlagManager m_Instance;
 
@@ -23,6 +25,11 @@ namespace Assets.Scripts.Game.Manager
                     m_Instance = new RemindFlagManager();
                 return m_Instance;
             }
+        }
+
+        public void PlunderFlagChange()
+        {
+            PlunderFlag = PlunderManager.Singleton.GetComposeIndex != -1;
         }
     }
 

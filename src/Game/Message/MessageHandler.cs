@@ -37,6 +37,8 @@ namespace Assets.Scripts.Game.Message
                 case MsgId.GC_SIGN_INFO: SignCGMessage.GC_SIGN_INFO(reader); break;
                 case MsgId.GC_SIGN_RESULT: SignCGMessage.GC_SIGN_RESULT(reader); break;
                 case MsgId.GC_SIGN_CHARGE_SYNC: SignCGMessage.GC_SIGN_CHARGE_SYNC(reader); break;
+                case MsgId.GC_REQ_PLUNDER_INFO: PlunderCGMessage.GC_REQ_PLUNDER_INFO(reader); break;
+                case MsgId.GC_GENERATE_RESULT: PlunderCGMessage.GC_GENERATE_RESULT(reader); break;
                 default: Debug.LogError("unknown message " + id); break;
             }
         }

@@ -15,6 +15,7 @@ namespace Assets.Scripts.Game.Widget
         private Func<ListItem> create;
         private List<ListItem> items = new List<ListItem>();
         private int selectedIndex = -1;
+        private int count;
 
         public int MoveToIndex { get; set; }
 
@@ -39,7 +40,8 @@ namespace Assets.Scripts.Game.Widget
 
         public void SetDataProvider<T>(List<T> list)
         {
-            while (items.Count < list.Count)
+            count = list.Count;
+            while (items.Count < count)
                 MakeItem();
             for (int i = 0; i < items.Count; i++)
             {
@@ -64,14 +66,15 @@ namespace Assets.Scripts.Game.Widget
                 selectedIndex = value;
                 for (int i = 0; i < items.Count; i++)
                     items[i].IsSelected = i == value;
-                if (onChange != null)
+                // An index past the entries selects nothing.
+                if (onChange != null && value >= 0 && value < count)
                     onChange();
             }
         }
 
         public object SelectedItem
         {
-            get { return selectedIndex >= 0 && selectedIndex < items.Count ? items[selectedIndex].Data : null; }
+            get { return selectedIndex >= 0 && selectedIndex < count ? items[selectedIndex].Data : null; }
         }
     }
 }

@@ -15,6 +15,9 @@ namespace Assets.Scripts.Core.World.UI
         /// </summary>
         public static readonly Dictionary<int, Func<object, UIWindow>> Windows = new Dictionary<int, Func<object, UIWindow>>
         {
+            { 1801, arg => new Assets.Scripts.Game.Moudles.Daily.WindowDaily() },
+            { 2101, arg => new Assets.Scripts.Game.Moudles.Destiny.WindowDestiny() },
+            { 5501, arg => new Assets.Scripts.Game.Moudles.Plunder.WindowPlunder() },
         };
 
         private static readonly Dictionary<int, UIWindow> m_Open = new Dictionary<int, UIWindow>();

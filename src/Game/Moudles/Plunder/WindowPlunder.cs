@@ -81,6 +81,11 @@ namespace Assets.Scripts.Game.Moudles.Plunder
             new Vector3(-180,160)
             };
 
+        public WindowPlunder()
+        {
+            Load("Plunder/Window_Plunder");
+        }
+
         protected override void OnInitComponents()
         {
             base.OnInitComponents();
