@@ -1,4 +1,4 @@
-// Plain stand-in for the game's server: one player's state from a file, replies computed from it (PROTOCOL.md).
+// Plain stand-in for the game's server: one player's state from a file, replies computed from it (message ids: src/Game/Message/MessageHandler.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
