@@ -1,6 +1,6 @@
 using System;
 using Assets.Scripts.Core.Base;
-using Assets.Scripts.Core.Manager;
+using Assets.Scripts.Game.Manager;
 using Assets.Scripts.Game.UI;
 using UnityEngine;
 
@@ -34,12 +34,12 @@ namespace Assets.Scripts.Core.World
         {
             GameObject bubble = NewLabel("Tip_Bubble", text, parent);
             bubble.GetComponent<UILabel>().color = style == CSS.Styles.STYLE_GREEN_TIP_Label ? Color.green : Color.white;
-            DelayManager.Instance.Create(delegate
+            GameUtils.DelayExcute(BUBBLE_SECONDS, delegate
             {
                 UnityEngine.Object.Destroy(bubble);
                 if (onEnd != null)
                     onEnd();
-            }, true).Start(BUBBLE_SECONDS);
+            });
         }
 
         /// <summary>
