@@ -70,6 +70,14 @@ namespace Game.Tests
             Engine.Run(0.2f);
             Assert.False(tip.gameObject.activeSelf);
 
+            Assert.True(UICamera.Tap(view.Find("BollItem1").gameObject));
+            Engine.Run(3);
+            Assert.True(UICamera.Tap(view.Find("BollItem1").gameObject));
+            Engine.Run(2);
+            Assert.True(tip.gameObject.activeSelf);
+            Engine.Run(3);
+            Assert.False(tip.gameObject.activeSelf);
+
             WindowManager.ToggleView(2101);
             DestinyManager.Singleton.IsLight = true;
             try

@@ -105,6 +105,13 @@ namespace Assets.Scripts.Core.World.UI
             return host.StartCoroutine(routine);
         }
 
+        public void StopAllCoroutines()
+        {
+            ViewHost host = viewRoot.GetComponent<ViewHost>();
+            if (host != null)
+                host.StopAllCoroutines();
+        }
+
         public void Destroy()
         {
             if (destroyed)

@@ -182,7 +182,8 @@ namespace Assets.Scripts.Game.Moudles.Destiny
             // Resetting first lets the scale-in replay from the start on every click.
             tweenScale.ResetToBeginning();
             tweenScale.PlayForward();
-            // Every call starts a new timer. An earlier timer can hide a tip shown again later.
+            // Every call stops the earlier timer, so the tip hides 4 seconds after the last click.
+            StopAllCoroutines();
             StartCoroutine(PlayerComplete());
         }
 
