@@ -1,3 +1,4 @@
+using Assets.Scripts.Core.Base;
 using System.Collections.Generic;
 using Assets.Scripts.Game.Template;
 using Assets.Scripts.Game.Template.Destiny;
@@ -16,20 +17,9 @@ namespace Assets.Scripts.Game.Manager
 
         private List<DestinyTemplate> m_Templates;
 
-        private static DestinyManager m_Instance;
-
         public static DestinyManager Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new DestinyManager();
-                return m_Instance;
-            }
-        }
-
-        private DestinyManager()
-        {
+            get { return SingletonProvider<DestinyManager>.Instance; }
         }
 
         private List<DestinyTemplate> Templates

@@ -1,3 +1,4 @@
+using Assets.Scripts.Core.Base;
 namespace Assets.Scripts.Game.Manager
 {
     /// <summary>
@@ -12,16 +13,9 @@ namespace Assets.Scripts.Game.Manager
         /// <summary>The guide waits while a screen plays an effect.</summary>
         public bool IsStageLocked;
 
-        private static GuideManager m_Instance;
-
         public static GuideManager Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new GuideManager();
-                return m_Instance;
-            }
+            get { return SingletonProvider<GuideManager>.Instance; }
         }
 
         public void End(bool finished)

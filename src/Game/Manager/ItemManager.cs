@@ -1,3 +1,4 @@
+using Assets.Scripts.Core.Base;
 using System.Collections.Generic;
 using Assets.Scripts.Game.Template;
 using Assets.Scripts.Game.Template.item;
@@ -12,16 +13,9 @@ namespace Assets.Scripts.Game.Manager
         private List<TreasureItemTemplate> m_Treasures;
         private Dictionary<int, TreasureDebrisTemplate> m_Debris;
 
-        private static ItemManager m_Instance;
-
         public static ItemManager Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new ItemManager();
-                return m_Instance;
-            }
+            get { return SingletonProvider<ItemManager>.Instance; }
         }
 
         /// <summary>

@@ -15,16 +15,9 @@ namespace Assets.Scripts.Game.Manager
         /// <summary>The plunder red dot: some treasure can be combined.</summary>
         public bool PlunderFlag;
 
-        private static RemindFlagManager m_Instance;
-
         public static RemindFlagManager Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new RemindFlagManager();
-                return m_Instance;
-            }
+            get { return SingletonProvider<RemindFlagManager>.Instance; }
         }
 
         public void PlunderFlagChange()
@@ -40,16 +33,9 @@ namespace Assets.Scripts.Game.Manager
     {
         public List<int> ClosedActivities = new List<int>();
 
-        private static ActivitysManager m_Instance;
-
         public static ActivitysManager Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new ActivitysManager();
-                return m_Instance;
-            }
+            get { return SingletonProvider<ActivitysManager>.Instance; }
         }
 
         public bool IsCloseActivity(int id)
@@ -90,16 +76,9 @@ namespace Assets.Scripts.Game.Manager
     {
         public const int WINDOW_ITEM_INFO = 4401;
 
-        private static ShopManager m_Instance;
-
         public static ShopManager Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new ShopManager();
-                return m_Instance;
-            }
+            get { return SingletonProvider<ShopManager>.Instance; }
         }
 
         public void ShowItemInfo(int id, int type)

@@ -1,3 +1,4 @@
+using Assets.Scripts.Core.Base;
 using System.Collections.Generic;
 using Assets.Scripts.Game.Template.item;
 
@@ -20,16 +21,9 @@ namespace Assets.Scripts.Game.Manager
         /// <summary>Set after a combine: the next refresh selects GetTreasureId again.</summary>
         public bool IsPlunderResult { get; set; }
 
-        private static PlunderManager m_Instance;
-
         public static PlunderManager Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new PlunderManager();
-                return m_Instance;
-            }
+            get { return SingletonProvider<PlunderManager>.Instance; }
         }
 
         public void Init()

@@ -1,3 +1,4 @@
+using Assets.Scripts.Core.Base;
 using Assets.Scripts.Core.Manager;
 using UnityEngine;
 
@@ -9,16 +10,9 @@ namespace Assets.Scripts.Game.Manager
     /// </summary>
     public class SettingManager
     {
-        private static SettingManager m_Instance;
-
         public static SettingManager Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new SettingManager();
-                return m_Instance;
-            }
+            get { return SingletonProvider<SettingManager>.Instance; }
         }
 
         public bool OpenSound

@@ -1,3 +1,4 @@
+using Assets.Scripts.Core.Base;
 using System.Collections.Generic;
 using Assets.Scripts.Game.Message.Data;
 using Assets.Scripts.Game.Template;
@@ -19,16 +20,9 @@ namespace Assets.Scripts.Game.Manager
         private Dictionary<int, SignInfoData> m_Infos = new Dictionary<int, SignInfoData>();
         public long SeqId;
 
-        private static SignManager m_Instance;
-
         public static SignManager Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new SignManager();
-                return m_Instance;
-            }
+            get { return SingletonProvider<SignManager>.Instance; }
         }
 
         public List<SignTemplate> GetSignTemplateList(int type)

@@ -1,3 +1,4 @@
+using Assets.Scripts.Core.Base;
 using UnityEngine;
 
 namespace Assets.Scripts.Game.Manager
@@ -7,20 +8,9 @@ namespace Assets.Scripts.Game.Manager
     /// </summary>
     public class StyleManager
     {
-        private static StyleManager m_Instance;
-
         public static StyleManager Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new StyleManager();
-                return m_Instance;
-            }
-        }
-
-        private StyleManager()
-        {
+            get { return SingletonProvider<StyleManager>.Instance; }
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using Assets.Scripts.Core.Base;
 using Assets.Scripts.Core.World.UI;
 using Assets.Scripts.Game.Template.item;
 
@@ -10,16 +11,9 @@ namespace Assets.Scripts.Game.Manager
     {
         public const int WINDOW_TREASURE_DETAIL = 5504;
 
-        private static TreasureDetailManager m_Instance;
-
         public static TreasureDetailManager Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new TreasureDetailManager();
-                return m_Instance;
-            }
+            get { return SingletonProvider<TreasureDetailManager>.Instance; }
         }
 
         public void OpenTreasureDetail(object data, TreasureItemTemplate template, int type)

@@ -1,3 +1,4 @@
+using Assets.Scripts.Core.Base;
 using System.Collections.Generic;
 using Assets.Scripts.Game.Message.Data;
 
@@ -15,16 +16,9 @@ namespace Assets.Scripts.Game.Message.ModelLocator
         public Dictionary<int, long> Properties = new Dictionary<int, long>();
         public Dictionary<int, BuffMsgData> Buffs = new Dictionary<int, BuffMsgData>();
 
-        private static PlayerModelLocator m_Instance;
-
         public static PlayerModelLocator Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new PlayerModelLocator();
-                return m_Instance;
-            }
+            get { return SingletonProvider<PlayerModelLocator>.Instance; }
         }
 
         public long GetProperty(int id)

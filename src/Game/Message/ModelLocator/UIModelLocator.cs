@@ -1,3 +1,4 @@
+using Assets.Scripts.Core.Base;
 using System;
 using System.Collections.Generic;
 
@@ -32,16 +33,9 @@ namespace Assets.Scripts.Game.Message.ModelLocator
     {
         public Dictionary<string, UIPointObject> UIDic = new Dictionary<string, UIPointObject>();
 
-        private static UIModelLocator m_Instance;
-
         public static UIModelLocator Singleton
         {
-            get
-            {
-                if (m_Instance == null)
-                    m_Instance = new UIModelLocator();
-                return m_Instance;
-            }
+            get { return SingletonProvider<UIModelLocator>.Instance; }
         }
 
         public void AddUI(string key, UIPointObject point)
