@@ -199,6 +199,8 @@ public class AudioTests : CoreTest
         Audio.SetVolume(0.3f);
         Audio.SetBgVolume(0.4f);
         Assert.Equal((0.3f, 0.3f, 0.4f), (Assert.Single(Sounds).volume, Audio.GetVolume(), Bg.volume));
+        Audio.PlayUISound(Ui.OnClick);
+        Assert.Equal(0.3f, Sounds[1].volume);
     }
 
     [Fact]
@@ -220,6 +222,10 @@ public class AudioTests : CoreTest
         settings.OpenSound = false;
         Assert.Equal((true, "0"), (Bg.mute, PlayerPrefs.GetString("OpenSound")));
         settings.OpenSound = true;
+        Assert.False(Bg.mute);
+        // A destroyed manager no longer follows the settings.
+        Audio.Destroy();
+        settings.OpenSound = false;
         Assert.False(Bg.mute);
     }
 }
@@ -534,6 +540,13 @@ public class TimeTests : CoreTest
         Assert.Equal((1, 0), (game, real));
         Engine.Run(3);
         Assert.Equal((1, 1), (game, real));
+        // A call that destroys its own timer leaves the later timers running.
+        Timer own = null;
+        own = DelayManager.Instance.Create(() => DelayManager.Instance.Destroy(own), true);
+        own.Start(1);
+        DelayManager.Instance.Create(() => game++, true).Start(1);
+        Engine.Run(1.1f);
+        Assert.Equal(2, game);
     }
 
     [Fact]

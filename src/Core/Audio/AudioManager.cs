@@ -33,7 +33,7 @@ namespace Assets.Scripts.Core.Audio
 
         private List<AudioSource> m_AudioSourceStore;
         private AudioSource m_BgAudioSource;
-        private float m_fVolume = 0;
+        private float m_fVolume = 1;
         private float m_fBgVolume = 0;
         private bool m_bIsMute = false;
 
@@ -79,9 +79,8 @@ namespace Assets.Scripts.Core.Audio
             {
                 for (int i = 0; i < m_AudioSourceStore.Count; i++ )
                 {
-                    // DestroyImmediate removes only the AudioSource component here; the GameObject
-                    // that held it stays.
-                    UnityEngine.Object.DestroyImmediate(m_AudioSourceStore[i]);
+                    // The whole GameObject is destroyed, not just the component.
+                    UnityEngine.Object.DestroyImmediate(m_AudioSourceStore[i].gameObject);
                 }
 
                 m_AudioSourceStore.Clear();
@@ -90,8 +89,8 @@ namespace Assets.Scripts.Core.Audio
             StopBg();
             ClearClipByList();
 
-            NotificationManager.Instance.Subscribe("SETTING_CHANGEDNewOpenSound_1", MuteBackgroundChange);
-            NotificationManager.Instance.Subscribe("SETTING_CHANGEDNewOpenSoundEffect_1", MuteEffectChange);
+            NotificationManager.Instance.UnSubscribe("SETTING_CHANGEDNewOpenSound_1", MuteBackgroundChange);
+            NotificationManager.Instance.UnSubscribe("SETTING_CHANGEDNewOpenSoundEffect_1", MuteEffectChange);
         }
 
         public override void Destroy()
@@ -317,15 +316,15 @@ namespace Assets.Scripts.Core.Audio
         }
 
         /// <summary>
-        /// Custom clips are cached by bare name without the folder, so a skill and an NPC clip with
-        /// the same name share one cache entry.
+        /// Custom clips are cached by type and name, so a skill and an NPC clip with the same name
+        /// keep their own entries.
         /// </summary>
         private AudioClip GetAudioClipByPath(string path,CustomSoundAudioDefine.CustomSoundType type)
         {
             if (string.IsNullOrEmpty(path))
                 return null;
 
-            AudioClip clip = m_CustomSoundClipStore.Get(path);
+            AudioClip clip = m_CustomSoundClipStore.Get(type + "/" + path);
             if (clip != null)
                 return clip;
 
@@ -339,7 +338,7 @@ namespace Assets.Scripts.Core.Audio
             AudioClip _clip = AssetsManager.Instance.LoadAudioClip(customPath + "/" + path);
             if (null != _clip)
             {
-                m_CustomSoundClipStore.Add(path, _clip);
+                m_CustomSoundClipStore.Add(type + "/" + path, _clip);
                 return _clip;
             }
 
@@ -389,6 +388,7 @@ namespace Assets.Scripts.Core.Audio
 
             AudioSource audioSource = soundGo.AddComponent<AudioSource>();
             audioSource.clip = clip;
+            audioSource.volume = m_fVolume;
             audioSource.Play();
 
             m_AudioSourceStore.Add(audioSource);

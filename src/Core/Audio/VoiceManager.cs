@@ -317,6 +317,10 @@ namespace Assets.Scripts.Core.Audio
                 index += encodedLen[i];
             }
 
+            // No decoded samples: there is nothing to play, and a clip cannot be empty.
+            if (rawData.Count == 0)
+                return 0f;
+
             // Creates a mono, 8000 Hz, non-streamed clip, matching the recording format.
             this.RecordAudio.clip = AudioClip.Create("playRecordClip", rawData.Count, 1, 8000, false, false);
 

@@ -51,15 +51,17 @@ public class DelayManager
         LinkedListNode<Timer> node = timerList.First;
 		while(node != null)
 		{
+            // Taken first: a callback may remove its own timer, which unlinks the node.
+            LinkedListNode<Timer> next = node.Next;
 			if(node.Value.Update())
 			{
 				LinkedListNode<Timer> cur = node;
-                node = node.Next;
-				timerList.Remove(cur);
+                node = cur.List != null ? cur.Next : next;
+				if (cur.List != null) timerList.Remove(cur);
 			}
             else
             {
-                node = node.Next;
+                node = node.List != null ? node.Next : next;
             }
 		}
 	}

@@ -46,6 +46,9 @@ public class Timer
 	
 	public bool Update()
 	{
+        // A timer that Destory has already run is released when it auto-releases.
+        if (func == null)
+            return autoRelease;
         float curTime = ignoreTimeScale ? RealTime.time : Time.time;
 
         if (curTime >= time)
