@@ -270,11 +270,11 @@ namespace Assets.Scripts.Core.Audio
             if (clip != null)
                 return clip;
            
-            AudioClip _clip = AssetsManager.Instance.LoadAudioClip(GetPathByType(type));
-            if (null != _clip)
+            clip = AssetsManager.Instance.LoadAudioClip(GetPathByType(type));
+            if (null != clip)
             {
-                m_UISoundClipStore.Add(type, _clip);
-                return _clip;
+                m_UISoundClipStore.Add(type, clip);
+                return clip;
             }
             return null;
         }
@@ -288,11 +288,11 @@ namespace Assets.Scripts.Core.Audio
             if (clip != null)
                 return clip;
 
-            AudioClip _clip = AssetsManager.Instance.LoadAudioClip(GetPathByType(type));
-            if (null != _clip)
+            clip = AssetsManager.Instance.LoadAudioClip(GetPathByType(type));
+            if (null != clip)
             {
-                m_BackgroundSoundClipStore.Add(type, _clip);
-                return _clip;
+                m_BackgroundSoundClipStore.Add(type, clip);
+                return clip;
             }
             return null;
         }
@@ -306,11 +306,11 @@ namespace Assets.Scripts.Core.Audio
             if (clip != null)
                 return clip;
             
-            AudioClip _clip = AssetsManager.Instance.LoadAudioClip(GetPathByType(type));
-            if (null != _clip)
+            clip = AssetsManager.Instance.LoadAudioClip(GetPathByType(type));
+            if (null != clip)
             {
-                m_EffectSoundClipStore.Add(type, _clip);
-                return _clip;
+                m_EffectSoundClipStore.Add(type, clip);
+                return clip;
             }
             return null;
         }
@@ -335,11 +335,11 @@ namespace Assets.Scripts.Core.Audio
                 customPath = "npc";
                 
             // For CustomSoundType.None the path becomes "/" + name.
-            AudioClip _clip = AssetsManager.Instance.LoadAudioClip(customPath + "/" + path);
-            if (null != _clip)
+            clip = AssetsManager.Instance.LoadAudioClip(customPath + "/" + path);
+            if (null != clip)
             {
-                m_CustomSoundClipStore.Add(type + "/" + path, _clip);
-                return _clip;
+                m_CustomSoundClipStore.Add(type + "/" + path, clip);
+                return clip;
             }
 
             return null;

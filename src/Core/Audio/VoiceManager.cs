@@ -442,7 +442,7 @@ namespace Assets.Scripts.Core.Audio
         {
             long i = 1;
             foreach (byte b in Guid.NewGuid().ToByteArray())
-                i *= ((int)b + 1);
+                i *= (b + 1);
             return string.Format("{0:x}", i - DateTime.Now.Ticks);
         }
 

@@ -221,7 +221,6 @@ namespace Assets.Scripts.Core.Load
             {
                 return;
             }
-            ResItem resItem = null;
             if (mResItemDic.ContainsKey(path))
             {
                 mResItemDic.Remove(path);

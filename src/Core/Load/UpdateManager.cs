@@ -119,9 +119,9 @@ namespace Assets.Scripts.Core.Load
             if (serverInfo.Ver != LocalInfo.Ver && CompareVersion(serverInfo.Ver, LocalInfo.Ver) == 1)
             {
                 Debug.Log("update start");
-                Action<float> progressCallback = delegate(float mProgress)
+                Action<float> progressCallback = delegate(float progress)
                 {
-                    SceneManager.Instance.UpdateLoadingProgress(mProgress / 100, null, 0.1f);
+                    SceneManager.Instance.UpdateLoadingProgress(progress / 100, null, 0.1f);
                 };
 
                 Action<LoaderEvent> filesCompleteCallback = delegate(LoaderEvent eventType)
@@ -144,11 +144,11 @@ namespace Assets.Scripts.Core.Load
                     {
                         Logger.Log(item.Key);
                     }
-                    ResInfo temp = null;
-                    LocalInfo.FileMd5Lists.TryGetValue(item.Key, out temp);
-                    if (temp != null)
+                    ResInfo localResInfo = null;
+                    LocalInfo.FileMd5Lists.TryGetValue(item.Key, out localResInfo);
+                    if (localResInfo != null)
                     {
-                        if (temp.Md5 != item.Value.Md5)
+                        if (localResInfo.Md5 != item.Value.Md5)
                         {
                             urls.Add(url);
                             Logger.Log("update:" + path);

@@ -96,8 +96,7 @@ namespace Assets.Scripts.Core.Manager
             get
             {
                 System.DateTime UtcStartTime = new System.DateTime(1970, 1, 1);
-                double s = (System.DateTime.UtcNow - UtcStartTime).TotalMilliseconds;
-                return s;
+                return (System.DateTime.UtcNow - UtcStartTime).TotalMilliseconds;
             }
         }
 
@@ -238,7 +237,7 @@ namespace Assets.Scripts.Core.Manager
         }
 		public bool IsLower()
 		{
-			if ((int)MemMode <= 2)
+			if (MemMode <= AppConstant.SettingLevelEnum.MEDIUM)
 				return true;
 			return false;
 		}
@@ -261,8 +260,8 @@ namespace Assets.Scripts.Core.Manager
             for (int i = 0; i < pubLowDevies.Length; i++)
             {
                 string target = pubLowDevies[i].ToLower();
-                string temp = (DeviceModel.Replace("-", string.Empty).ToLower());
-                if (temp.IndexOf(target, System.StringComparison.Ordinal) != -1)
+                string model = DeviceModel.Replace("-", string.Empty).ToLower();
+                if (model.IndexOf(target, System.StringComparison.Ordinal) != -1)
                 {
                     return;
                 }
@@ -291,7 +290,7 @@ namespace Assets.Scripts.Core.Manager
         }
         public void InitLog()
         {
-            if (Reporter == null && Assets.Scripts.Game.Config.App.AppSetting.IsShowLog)
+            if (Reporter == null && AppSetting.IsShowLog)
             {
                GameObject reporterObj =  GameObject.Find("Reporter");
                Reporter = reporterObj.GetComponent<Reporter>();
