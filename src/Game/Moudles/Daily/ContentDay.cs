@@ -130,17 +130,16 @@ namespace Assets.Scripts.Game.Moudles.Daily
             vipReward.SetActive(signTemplate.VipDouble);
             // The label is always set; it is only seen when the Vip object is active.
             vipLabel.text = Lang.GetValue(MoudleName.sign, "vipDouble", signTemplate.VipLevel);
-            RewardTemplate RewardTemplate = RewardManager.Instance.GetRewardTemplateById(signTemplate.RewardId);
+            RewardTemplate rewardTemplate = RewardManager.Instance.GetRewardTemplateById(signTemplate.RewardId);
             // Only the first reward of the template is displayed, and the template must hold at
             // least one reward.
-            RewardInfo info = RewardTemplate.Rewards[0];
+            RewardInfo info = rewardTemplate.Rewards[0];
             rewardItem.SetData((RewardConstent.RewardType)info.RewardType, info.Id, info.Count);
             int state = SignManager.Singleton.GetSignState(signTemplate.SignType, signTemplate.SignIndex);
-            // State codes as this row reads them: 2 shows the claim button, 1 shows finished, 3
-            // shows not yet open. Any other value hides all three.
-            okBtn.IsActive = state == 2;
-            finishObj.SetActive(state == 1);
-            noOpenObj.SetActive(state == 3);
+            // A state other than these three hides all three.
+            okBtn.IsActive = state == SignManager.STATE_CAN_SIGN;
+            finishObj.SetActive(state == SignManager.STATE_DONE);
+            noOpenObj.SetActive(state == SignManager.STATE_NOT_OPEN);
         }
 
         private void OnClickSign(object sender, System.EventArgs e)

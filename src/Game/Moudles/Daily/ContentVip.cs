@@ -122,17 +122,17 @@ namespace Assets.Scripts.Game.Moudles.Daily
             signTemplate = Data as SignTemplate;
             timesLabel.text = Lang.GetValue(MoudleName.sign, "day", signTemplate.SignIndex);
             
-            RewardTemplate RewardTemplate = RewardManager.Instance.GetRewardTemplateById(signTemplate.RewardId);
+            RewardTemplate rewardTemplate = RewardManager.Instance.GetRewardTemplateById(signTemplate.RewardId);
            
             // The template must hold at least one reward. Any rewards after the second are not
             // shown.
-            RewardInfo info = RewardTemplate.Rewards[0];
+            RewardInfo info = rewardTemplate.Rewards[0];
             rewardItem1.SetData((RewardConstent.RewardType)info.RewardType, info.Id, info.Count);
 
-            if (RewardTemplate.Rewards.Count > 1)
+            if (rewardTemplate.Rewards.Count > 1)
             {
                 rewardItem2.IsActive = true;
-                info = RewardTemplate.Rewards[1];
+                info = rewardTemplate.Rewards[1];
                 rewardItem2.SetData((RewardConstent.RewardType) info.RewardType, info.Id, info.Count);
             }
             else
@@ -141,12 +141,11 @@ namespace Assets.Scripts.Game.Moudles.Daily
             }
 
             int state = SignManager.Singleton.GetSignState(signTemplate.SignType, signTemplate.SignIndex);
-            // State 0 means the player must top up first, so only the charge button is shown. 2
-            // can be claimed, 1 is done and 3 is not open.
-            chargeBtn.IsActive = state == 0;
-            okBtn.IsActive = state == 2;
-            finishObj.SetActive(state == 1);
-            noOpenObj.SetActive(state == 3);
+            // While a top-up is needed, only the charge button is shown.
+            chargeBtn.IsActive = state == SignManager.STATE_CHARGE;
+            okBtn.IsActive = state == SignManager.STATE_CAN_SIGN;
+            finishObj.SetActive(state == SignManager.STATE_DONE);
+            noOpenObj.SetActive(state == SignManager.STATE_NOT_OPEN);
         }
 
         private void OnClickCharge(object sender, System.EventArgs e)

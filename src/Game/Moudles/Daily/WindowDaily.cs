@@ -60,7 +60,7 @@ namespace Assets.Scripts.Game.Moudles.Daily
         {
 			if (RemindFlagManager.Singleton.ActivityDic.ContainsKey(Const_Activity.ACTIVITY_ID_100))
 			{
-				dailyFlag0.gameObject.SetActive(RemindFlagManager.Singleton.ActivityDic[Const_Activity.ACTIVITY_ID_100] > 0 ? true : false);
+				dailyFlag0.gameObject.SetActive(RemindFlagManager.Singleton.ActivityDic[Const_Activity.ACTIVITY_ID_100] > 0);
 			}
 			else
 			{
@@ -68,7 +68,7 @@ namespace Assets.Scripts.Game.Moudles.Daily
 			}
 			if (RemindFlagManager.Singleton.ActivityDic.ContainsKey(Const_Activity.ACTIVITY_ID_101))
 			{
-				dailyFlag1.gameObject.SetActive(RemindFlagManager.Singleton.ActivityDic[Const_Activity.ACTIVITY_ID_101] > 0 ? true : false);
+				dailyFlag1.gameObject.SetActive(RemindFlagManager.Singleton.ActivityDic[Const_Activity.ACTIVITY_ID_101] > 0);
 			}
 			else
 			{
@@ -94,7 +94,7 @@ namespace Assets.Scripts.Game.Moudles.Daily
             List<SignInfoData> signInfos = (List<SignInfoData>) datas[1];
             long seqId = (long) datas[2];
             // The premium tab also needs function 33 to be open and activity 101 to not be closed.
-            hasSignInfo = hasSignInfo && FuncOpenManager.Instance.IsFuncOpen(33) && !ActivitysManager.Singleton.IsCloseActivity(101);
+            hasSignInfo = hasSignInfo && FuncOpenManager.Instance.IsFuncOpen(33) && !ActivitysManager.Singleton.IsCloseActivity(Const_Activity.ACTIVITY_ID_101);
             btns[1].IsActive = hasSignInfo;
             SignManager.Singleton.InitInfo(signInfos, seqId);
             // Setting SelectIndex to its current value may not raise OnChange, so it is called

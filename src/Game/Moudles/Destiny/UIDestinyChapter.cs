@@ -74,7 +74,6 @@ namespace Assets.Scripts.Game.Moudles.Destiny
 
         public void ShowCurrentEffect()
         {
-            // The last argument is 0.44f.
             uiEffect.Load("eff_521_tianming", UIEffect.EffectLayerType.TransparentFX, false, 0.44f);
         }
 

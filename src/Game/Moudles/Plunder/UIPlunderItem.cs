@@ -51,8 +51,8 @@ namespace Assets.Scripts.Game.Moudles.Plunder
             frameSprite.spriteName = ColorType.GetFrameByStar(itemTemplate.Star);
             // The mark reflects counts at bind time and is redrawn only when the data is set
             // again.
-            bool bo = PlunderManager.Singleton.IsCanCompose(itemTemplate);
-            composeSprite.gameObject.SetActive(bo);
+            bool canCompose = PlunderManager.Singleton.IsCanCompose(itemTemplate);
+            composeSprite.gameObject.SetActive(canCompose);
         }
 
         protected override void OnState()

@@ -118,9 +118,8 @@ namespace Assets.Scripts.Game.Moudles.Plunder
 
             composeObj = FindChild("Compose");
             uiEffect = new UIEffect(FindChild("UIEffect").transform);
-            // The loop bound must match the length of itemEffect, and children ItemEffect0 to
-            // ItemEffect5 must exist.
-            for(int i = 0; i < 6; i++)
+            // Children ItemEffect0 to ItemEffect5 must exist.
+            for(int i = 0; i < itemEffect.Length; i++)
             {
                 string key = string.Format("ItemEffect{0}", i);
                 itemEffect[i] = new UIEffect(FindChild(key).transform);
@@ -203,19 +202,19 @@ namespace Assets.Scripts.Game.Moudles.Plunder
             }
             else if (PlunderManager.Singleton.IsPlunderResult)
             {
-                int temp = 0;
+                int resultIndex = 0;
                 foreach (var item in PlunderManager.Singleton.treasureList)
                 {
                     if (item.Id == PlunderManager.Singleton.GetTreasureId)
                     {
-                        plunderList.SelectedIndex = temp;
+                        plunderList.SelectedIndex = resultIndex;
                         break;
                     }
-                    temp++;
+                    resultIndex++;
                 }
-                // temp reaches Count only when no item matched, for example when the combined
-                // treasure has left the list; the first entry is then selected.
-                if(temp == PlunderManager.Singleton.treasureList.Count)
+                // resultIndex reaches Count only when no item matched, for example when the
+                // combined treasure has left the list; the first entry is then selected.
+                if(resultIndex == PlunderManager.Singleton.treasureList.Count)
                 {
                     plunderList.SelectedIndex = 0;
                 }
@@ -273,10 +272,10 @@ namespace Assets.Scripts.Game.Moudles.Plunder
             composeLabel.Color = ColorType.GetColorByStar(itemTemplate.Star);
             typeLabel.text = EquipType.GetEquipNameBySubType(itemTemplate.SubType);
 
-            bool bo = PlunderManager.Singleton.IsCanCompose(itemTemplate);
+            bool canCompose = PlunderManager.Singleton.IsCanCompose(itemTemplate);
 
-            uiEffect.IsActive = bo;
-            if (bo)
+            uiEffect.IsActive = canCompose;
+            if (canCompose)
             {
                 uiEffect.Load("eff_533_duobao", UIEffect.EffectLayerType.UI, false, 0.44f);
                 uiEffect.SetShaderRenderQueue(3500);
@@ -351,7 +350,7 @@ namespace Assets.Scripts.Game.Moudles.Plunder
             }
         }
 
-        void OnUpdateHandler(float obj)
+        void OnUpdateHandler(float leftTime)
         {
             timeLabel.Content = clock.LeftTimeString;
         }
@@ -382,21 +381,21 @@ namespace Assets.Scripts.Game.Moudles.Plunder
             // effects match the slots on screen.
             int count = itemTemplate.Debris.Count;
             count = count > maxCount ? maxCount : count;
-            int tmpIndex = 0;
+            int slotIndex = 0;
 
-            // Each delayed call lights the next slot in turn; tmpIndex is shared, so call order
+            // Each delayed call lights the next slot in turn; slotIndex is shared, so call order
             // rather than i picks the slot. With 4 slots they fire at 0, 0.2, 0.4 and 0.6 seconds.
-            DelayManager.Callback call = () =>
+            DelayManager.Callback slotCall = () =>
             {
-                itemEffect[tmpIndex].Load("eff_516_bwhc_kuang", UIEffect.EffectLayerType.TransparentFX, false, 0.44f);
-                tmpIndex++;
+                itemEffect[slotIndex].Load("eff_516_bwhc_kuang", UIEffect.EffectLayerType.TransparentFX, false, 0.44f);
+                slotIndex++;
             };
 
             for (int i = 0; i < count; i++)
             {
-                GameUtils.DelayExcute(0.2f * i, call);
+                GameUtils.DelayExcute(0.2f * i, slotCall);
             }
-            DelayManager.Callback call1 = () =>
+            DelayManager.Callback composeCall = () =>
                 {
                     composeEffect.Load("eff_516_bwhc_junguang", UIEffect.EffectLayerType.TransparentFX, false, 0.44f);
                     GameUtils.DelayExcute(1.0f, delegate
@@ -410,7 +409,7 @@ namespace Assets.Scripts.Game.Moudles.Plunder
 
             // The central effect starts after the last slot, and the bubble follows 1 second
             // later.
-            GameUtils.DelayExcute(0.2f * count, call1);
+            GameUtils.DelayExcute(0.2f * count, composeCall);
         }
 
         IEnumerator ComposeEffect(TreasureItemTemplate theItemTemplate)
@@ -421,7 +420,7 @@ namespace Assets.Scripts.Game.Moudles.Plunder
             // Waits 0.8 seconds longer than the bubble so the effects end before the refresh; with
             // 4 slots that is 2.6 seconds.
             yield return new WaitForSeconds(0.2f * count + 1.8f);//播放动效使用时间
-            for(int i = 0; i < 6; i++)
+            for(int i = 0; i < itemEffect.Length; i++)
             {
                 itemEffect[i].Clear();
             }
@@ -435,8 +434,8 @@ namespace Assets.Scripts.Game.Moudles.Plunder
         private void OnCompose(object sender, EventArgs e)
         {
             // Checked on the client first so that no request is sent when fragments are short.
-            bool bo = PlunderManager.Singleton.IsCanCompose(itemTemplate);
-            if (bo)
+            bool canCompose = PlunderManager.Singleton.IsCanCompose(itemTemplate);
+            if (canCompose)
             {
                 PlunderCGMessage.CG_GENERATE_TREASURE(itemTemplate.Id);
             }
